@@ -84,7 +84,7 @@ public class OrbitalParser : MonoBehaviour
         }
 
         // 数字、記号、英字のセットで抽出
-        Regex rx = new Regex(@"Orbital_(\d+)([a-z])([a-z0-9\(\)\-]*?)_(Pos|Neg)_Layer(\d+)");
+        Regex rx = new Regex(@"Orbital_(\d+)([a-z])_?([a-z0-9\(\)\-]*?)_(Pos|Neg)_Layer(\d+)");
 
         // 全パーツの中で最大のLayer番号を探す
         int globalMaxLayer = 0;

@@ -10,7 +10,7 @@ using Xunit;
 
 public class OrbitalTests
 {
-    static readonly string[] Parts = { "Orbital_2px_Pos_Layer0", "Orbital_2px_Neg_Layer1", "Orbital_1s_Pos_Layer0", "Orbital_2pz_Pos_Layer2", "Orbital_3dxy_Neg_Layer0" };
+    static readonly string[] Parts = { "Orbital_2px_Pos_Layer0", "Orbital_2px_Neg_Layer1", "Orbital_1s_Pos_Layer0", "Orbital_2pz_Pos_Layer2", "Orbital_3dxy_Neg_Layer0", "Orbital_3d_xy_Pos_Layer2" };
     static readonly string ThumbnailFolder = Application.dataPath + "/Resources/Thumbnails/";
 
     public OrbitalTests()
@@ -55,6 +55,7 @@ public class OrbitalTests
         Assert.Equal(new[] { "1s", "2pz", "2px", "3dxy" }, list.Select(d => d.displayName));
         Assert.Equal(new[] { (1, 0, 0), (2, 1, 0), (2, 1, 1), (3, 2, -2) }, list.Select(d => (d.n, d.l, d.m)));
         Assert.Equal(new[] { "Orbital_2px_Pos_Layer0", "Orbital_2px_Neg_Layer1" }, list[2].orbitalParts.Select(p => p.name));
+        Assert.Equal(new[] { "Orbital_3dxy_Neg_Layer0", "Orbital_3d_xy_Pos_Layer2" }, list[3].orbitalParts.Select(p => p.name));
         var parts = list.SelectMany(d => d.orbitalParts).ToList();
         Assert.All(parts, p => Assert.False(p.activeSelf));
 
@@ -81,7 +82,7 @@ public class OrbitalTests
         byte[] png = File.ReadAllBytes(ThumbnailFolder + "2px.png");
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
         Assert.Equal(new byte[] { 0, 0, 1, 0, 0, 0, 1, 0 }, png.Skip(16).Take(8));
-        // The last orbital is one unit box turned by (-90, 45, 0): half-width √½, times the margin 1.2.
+        // The last orbital's parts are unit boxes turned by (-90, 45, 0): half-width √½, times the margin 1.2.
         Assert.Equal(0.8485f, scene.baker.thumbnailCamera.orthographicSize, 3);
         Assert.All(scene.parser.orbitalDataList.SelectMany(d => d.orbitalParts), p => Assert.Equal(0f, p.transform.position.x));
         Assert.All(scene.parser.orbitalDataList, d => Assert.NotNull(d.thumbnail));
