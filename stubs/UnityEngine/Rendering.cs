@@ -79,10 +79,7 @@ namespace UnityEngine
         }
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture;
-    }
+    public class Sprite : Object { }
 
     public static class Resources
     {
@@ -93,9 +90,8 @@ namespace UnityEngine
             if (!File.Exists(file)) return null;
             byte[] png = File.ReadAllBytes(file);
             int BigEndian(int at) => png[at] << 24 | png[at + 1] << 16 | png[at + 2] << 8 | png[at + 3];
-            var texture = new Texture2D(BigEndian(16), BigEndian(20), TextureFormat.RGBA32, false) { name = Path.GetFileName(path) };
-            if (typeof(T) == typeof(Sprite)) return new Sprite { name = texture.name, texture = texture } as T;
-            return texture as T;
+            if (typeof(T) == typeof(Sprite)) return new Sprite { name = Path.GetFileName(path) } as T;
+            return new Texture2D(BigEndian(16), BigEndian(20), TextureFormat.RGBA32, false) { name = Path.GetFileName(path) } as T;
         }
     }
 
