@@ -146,7 +146,7 @@ public class OrbitalViewer : MonoBehaviour
         {
             oldPart.SetActive(false);
             // ペアレントを data.orbitalParts の親に戻す
-            if (data.orbitalParts.Count > 0) oldPart.transform.SetParent(data.orbitalParts[0].transform.parent);
+            if (data.orbitalParts != null && data.orbitalParts.Count > 0) oldPart.transform.SetParent(data.orbitalParts[0].transform.parent);
         }
         currentParts.Clear();
 

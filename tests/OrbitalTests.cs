@@ -117,6 +117,9 @@ public class OrbitalTests
         var s = scene.parser.orbitalDataList.Single(d => d.displayName == "1s").orbitalParts[0];
         Assert.False(s.activeSelf);
         Assert.Equal("Orbitals", s.transform.parent.gameObject.name);
+
+        scene.viewer.ShowOrbital(new OrbitalParser.OrbitalData { orbitalParts = null });
+        Assert.All(px, p => Assert.False(p.activeSelf));
     }
 
     [Fact]
