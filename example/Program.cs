@@ -91,6 +91,9 @@ public static class Program
         RunContextMenu(scene.parser, "Run Parse");
     }
 
+    // Play: Start on each script. They all sit on one object, so one message reaches each once.
+    public static void Play(OrbitalScene scene) => scene.table.SendMessage("Start");
+
     public static void RunContextMenu(MonoBehaviour script, string menuItem) =>
         script.GetType().GetMethods().Single(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == menuItem).Invoke(script, null);
 
@@ -109,8 +112,7 @@ public static class Program
         OrbitalScene scene = BuildScene(args);
         RunEditor(scene);
 
-        scene.table.SendMessage("Start");
-        scene.info.SendMessage("Start");
+        Play(scene);
         foreach (Transform line in scene.table.listContent) Console.WriteLine(Texts(line));
 
         foreach (var button in scene.table.listContent.GetComponentsInChildren<Button>())

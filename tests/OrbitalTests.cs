@@ -25,8 +25,7 @@ public class OrbitalTests
     {
         OrbitalScene scene = Program.BuildScene(Parts);
         Program.RunEditor(scene);
-        scene.table.SendMessage("Start");
-        scene.info.SendMessage("Start");
+        Program.Play(scene);
         return scene;
     }
 
