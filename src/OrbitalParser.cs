@@ -113,17 +113,17 @@ public class OrbitalParser : MonoBehaviour
 
                 // The group key keeps the raw text, so "3d" plus "xz" and "3d" plus "zx" form two
                 // separate groups even though both map to m=1.
-                string auf = n + lChar + suffix;
+                string groupKey = n + lChar + suffix;
 
                 // ここで正しく Alpha 値を計算するメソッドを呼ぶ
                 ApplyDynamicMaterial(obj, sign, layerIdx, globalMaxLayer);
 
                 // Only the first part seen for an orbital builds its entry and loads its
                 // thumbnail; later parts just join its list.
-                if (!groups.ContainsKey(auf))
+                if (!groups.ContainsKey(groupKey))
                 {
                     OrbitalData d = new OrbitalData();
-                    d.displayName = auf; // 数値化せず、文字列そのもの
+                    d.displayName = groupKey; // 数値化せず、文字列そのもの
                     d.n = int.Parse(n);
                     if (l_Map.ContainsKey(lChar)) d.l = l_Map[lChar];
                     if (m_SuffixMap.ContainsKey(suffix)) d.m = m_SuffixMap[suffix];
@@ -166,10 +166,10 @@ public class OrbitalParser : MonoBehaviour
 
                     // Later lookups by the same key rely on this being added before the part is
                     // appended.
-                    groups.Add(auf, d);
+                    groups.Add(groupKey, d);
                 }
 
-                groups[auf].orbitalParts.Add(obj);
+                groups[groupKey].orbitalParts.Add(obj);
                 // Every matched part starts hidden; the viewer turns one orbital's parts on at a
                 // time.
                 obj.SetActive(false);
